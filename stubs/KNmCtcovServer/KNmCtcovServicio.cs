@@ -4,6 +4,7 @@ using System;
 using System.Linq;
 using System.ServiceModel;
 using System.Threading;
+using KactusDiscovery;
 using KNmCtcovBD.ServiceReference;
 
 namespace KNmCtcovServer
@@ -20,7 +21,7 @@ namespace KNmCtcovServer
         {
             g_proveedores = pProveedores;
             ServiceHost l_host = new ServiceHost(typeof(KNmCtcovServicio));
-            l_host.AddServiceEndpoint(typeof(IKNmCtcovWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + pPuerto + "/KNmCtcovWCF");
+            SerializadorConTiposConocidos.Aplicar(l_host.AddServiceEndpoint(typeof(IKNmCtcovWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + pPuerto + "/KNmCtcovWCF").Contract);
             l_host.Open();
             return l_host;
         }

@@ -11,6 +11,7 @@ namespace KactusDiscovery
         public ServiceWrapper(string valueA, string valueB)
         {
             ChannelFactory<T> l_factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress(valueA + "/" + valueB));
+            SerializadorConTiposConocidos.Aplicar(l_factory.Endpoint.Contract);
             Channel = l_factory.CreateChannel();
         }
     }
