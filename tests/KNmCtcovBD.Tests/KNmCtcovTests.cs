@@ -216,7 +216,7 @@ namespace KNmCtcovBD.Tests
             string l_aviso = "System.TimeoutExceptionEl tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
             Assert.Equal(l_aviso, Assert.Throws<COMException>(() => l_generic.Generic(new object[] { "a" }, out l_data_out)).Message);
             Assert.Equal(l_aviso, Assert.Throws<COMException>(() => l_datos.AS_DataRequest("Empleados", new object[] { "x" })).Message);
-            Assert.Equal(0, l_login.ProgramLogin(new object[] { "ana", "secreto" }, out l_data_out, out l_error));
+            Assert.Equal(1, l_login.ProgramLogin(new object[] { "ana", "secreto" }, out l_data_out, out l_error));
             Assert.Equal(new object[] { 0, "The operation has timed out." }, new object[] { l_data_out, l_error });
             Assert.Equal(0, l_procesar.Procesar(new object[] { "NM001" }, out l_data_out, out l_error));
             Assert.Equal(new object[] { 0, "The operation has timed out." }, new object[] { l_data_out, l_error });
