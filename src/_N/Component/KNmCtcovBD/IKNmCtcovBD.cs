@@ -8,7 +8,7 @@ namespace KNmCtcovBD
     [Guid("32F08D3F-2436-4BDC-94F2-DD77DDFB038E")]
     public interface  IKNmCtcov
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStUrlServidor, string pStServicio);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         System.DateTime BuscarFechaServidor();

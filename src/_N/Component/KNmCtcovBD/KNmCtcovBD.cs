@@ -19,8 +19,8 @@ namespace KNmCtcovBD
         private object g_data_out = null;
         private string g_Txterror = null;
         String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
-        private string g_valueA = null;
-        private string g_valueB = null; 
+        private string g_UrlServidor = null;
+        private string g_Servicio = null; 
 
         public KNmCtcov()
         {// Constructor
@@ -28,7 +28,7 @@ namespace KNmCtcovBD
 
         private void InicializaServer()
         {
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_UrlServidor, g_Servicio);
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                  throw new COMException(g_Txterror);
         }
@@ -257,11 +257,11 @@ namespace KNmCtcovBD
         // Fin de la Implementación de la interfaz IAppServer
 
         // Setea la url del servidor
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStUrlServidor, string pStServicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB; 
-            com = new KactusDiscovery.ServiceWrapper<IKNmCtcovWCF>(valueA, valueB).Channel ;            
+            g_UrlServidor = pStUrlServidor;
+            g_Servicio = pStServicio; 
+            com = new KactusDiscovery.ServiceWrapper<IKNmCtcovWCF>(pStUrlServidor, pStServicio).Channel ;            
         }
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
