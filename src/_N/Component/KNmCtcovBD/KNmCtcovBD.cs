@@ -92,9 +92,9 @@ namespace KNmCtcovBD
             }
             try
             {
-                object did = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref t, ref OwnerData);
+                object d = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref t, ref OwnerData);
                 Params = "";
-                return did;
+                return d;
             }
             catch (FaultException ex)
             {
@@ -103,16 +103,16 @@ namespace KNmCtcovBD
             catch (CommunicationException ex)
             {
                 this.InicializaServer();
-                object did = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref t, ref OwnerData);
+                object d = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref t, ref OwnerData);
                 Params = "";
-                return did;
+                return d;
             }
             catch (TimeoutException ex)
             {
                 this.InicializaServer();
-                object did = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref t, ref OwnerData);
+                object d = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref t, ref OwnerData);
                 Params = "";
-                return did;
+                return d;
             }
             catch (Exception ex)
             {
