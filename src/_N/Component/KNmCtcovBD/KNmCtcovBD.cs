@@ -18,7 +18,7 @@ namespace KNmCtcovBD
         private object g_data_in = null;
         private object g_data_out = null;
         private string g_Txterror = null;
-        String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        String g_MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         private string g_UrlServidor = null;
         private string g_Servicio = null; 
 
@@ -147,7 +147,7 @@ namespace KNmCtcovBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + g_MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -172,7 +172,7 @@ namespace KNmCtcovBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + g_MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -197,7 +197,7 @@ namespace KNmCtcovBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + g_MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -222,7 +222,7 @@ namespace KNmCtcovBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + g_MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -246,7 +246,7 @@ namespace KNmCtcovBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + g_MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -320,11 +320,11 @@ namespace KNmCtcovBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + g_MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + g_MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -344,11 +344,11 @@ namespace KNmCtcovBD
                }
                catch (CommunicationException ex)
                {
-                    throw new COMException(ex.GetType().FullName + "  " + Message);
+                    throw new COMException(ex.GetType().FullName + "  " + g_MensajeInactividad);
                }
                catch (TimeoutException ex)
                {
-                    throw new COMException(ex.GetType().FullName + "  " + Message);
+                    throw new COMException(ex.GetType().FullName + "  " + g_MensajeInactividad);
                }
                catch (Exception ex)
                {
@@ -368,11 +368,11 @@ namespace KNmCtcovBD
                }
                catch (CommunicationException ex)
                {
-                    throw new COMException(ex.GetType().FullName + "  " + Message);
+                    throw new COMException(ex.GetType().FullName + "  " + g_MensajeInactividad);
                }
                catch (TimeoutException ex)
                {
-                    throw new COMException(ex.GetType().FullName + "  " + Message);
+                    throw new COMException(ex.GetType().FullName + "  " + g_MensajeInactividad);
                }
                catch (Exception ex)
                {
@@ -395,11 +395,11 @@ namespace KNmCtcovBD
                }
                catch (CommunicationException ex)
                {
-                    throw new COMException(ex.GetType().FullName + "  " + Message);
+                    throw new COMException(ex.GetType().FullName + "  " + g_MensajeInactividad);
                }
                catch (TimeoutException ex)
                {
-                    throw new COMException(ex.GetType().FullName + "  " + Message);
+                    throw new COMException(ex.GetType().FullName + "  " + g_MensajeInactividad);
                }
                catch (Exception ex)
                {
@@ -421,11 +421,11 @@ namespace KNmCtcovBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -446,11 +446,11 @@ namespace KNmCtcovBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -583,11 +583,11 @@ namespace KNmCtcovBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (Exception ex)
             {
