@@ -33,7 +33,7 @@ namespace KNmCtcovBD
                  throw new COMException(g_Txterror);
         }
 
-     //  'Implementación de la interfaz IAppServer
+     //  Implementación de la interfaz IAppServer
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -83,7 +83,7 @@ namespace KNmCtcovBD
                 Params = "";
 
             object[] t;
-            if (Params is object[] && Params != DBNull.Value)
+            if (Params is object[])
                 t = (object[])Params;
             else
             {
@@ -301,7 +301,7 @@ namespace KNmCtcovBD
         public int Generic(object pDataIN, out object pDataOUT)
         {
             object[] t;
-            if (pDataIN is System.DBNull)
+            if (pDataIN is DBNull)
             {
                 t = new object[1] ;
                 t[0] = "";
@@ -412,8 +412,7 @@ namespace KNmCtcovBD
             try
             {
                 object[] t = (object[])pDataIN;
-                int l_result = com.GenerarRMT(t);
-                return  l_result ;
+                return com.GenerarRMT(t);
             }
             catch (FaultException ex)
             {
